@@ -14,7 +14,6 @@ using System.Linq;
 using System.Net.Sockets;
 using System.ServiceModel.Description;
 using System.ServiceModel;
-using System.ServiceModel.Discovery;
 using VIManager;
 using ViManager.utilities;
 using System.Text;
@@ -58,7 +57,7 @@ namespace ViManager
         }
 
         internal virtual Task<ErrorCode> SearchCameras(IPAddress ip, IPAddress subnetBroadcast,
-            IProgress<SearchDeviceProgressReport> progress, CancellationToken cancellationToken, VIManager vi)
+            IProgress<SearchDeviceProgressReport> progress, CancellationToken cancellationToken, CameraManager vi)
         {
             Console.WriteLine("fixme: please override SearchCameras() in " + this.ToString());
             return Task.FromResult<ErrorCode>(ErrorCode.FAILURE);
