@@ -6,12 +6,11 @@ using System.Linq;
 using System.Net.Http;
 using System.Threading.Tasks;
 using System.Xml.Linq;
-using Onvif_Core;
 using MiviTix.Utils;
 using VIManager;
 using VIManager.Common;
-using VIManager.utilities;
-using static VIManager.CameraManufacturer;
+using Common = VIManager.Common;
+using VIManager.CameraManufacturer;
 using static VIManager.NetworkSettings;
 using static ViManager.utilities.IPAddressExtensions;
 using static ViManager.utilities.Common;
@@ -179,7 +178,7 @@ namespace MiviTix
                 var list = deviceDis.NewCameras.ToList();
                 foreach (var camera in deviceDis.NewCameras.Values.ToList())
                 {
-                    string physicAddress = camera.Info.MacAddress;
+                    PhysicalAddress physicAddress = camera.Info.MacAddress;
                     string strMacAddress = Util.GetMACString(physicAddress);
 
                     string ip1 = camera.Info.IpAddress1 + "_Camera";
@@ -194,13 +193,13 @@ namespace MiviTix
                         ip1 = "";
                     }
 
-                    double bootTime = Util.ChangeTimeFromSec(Convert.ToDouble(camera.Info.BootTime));
+                    string bootTime = Util.ChangeTimeFromSec(Convert.ToDouble(camera.Info.BootTime));
 
                     DEVICE_INFO deviceInfo = new DEVICE_INFO(camera.Info.ServerName, camera.Info.ProductName,
-                       PhysicalAddress.Parse("00-50-1A-3C-19-08"),
+                       physicAddress,
                        IPAddress.Parse(camera.Info.IpAddress1.ToString()),
                        IPAddress.None, IPAddress.None, IPAddress.None, IPAddress.None, IPAddress.None, string.Empty,
-                       string.Empty, camera.Info.Manufacturer, camera.Info.IpAddress, camera.Info.StrMacAddress,
+                       bootTime, camera.Info.Manufacturer, camera.Info.IpAddress, strMacAddress,
                        null, camera.Info.FirmwareVersion, null, null, false, null, null,
                        camera.Info.Port, camera.Info.IPMode, false, false, null, camera.Info.ManufactureType);                    
 

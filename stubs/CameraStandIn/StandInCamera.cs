@@ -3,7 +3,8 @@
 // library calls (SOAP 1.2; a WS-Security UsernameToken digest is wanted once the camera has users,
 // GetSystemDateAndTime answers anyone), cgi-bin/initpwd.cgi (GET answers 200 only in the default
 // state, POST ?pwd= sets the first password), and an HTTP-Digest protected firmware upload whose
-// image text becomes the camera's firmware version.
+// image text becomes the camera's firmware version. DiscoveryResponder answers WS-Discovery Probes
+// for the cameras it hosts.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -56,6 +57,7 @@ namespace CameraStandIn
         public string UploadDelay { get; set; } = "PT0S";
         public string ExpectedDownTime { get; set; } = "PT1S";
         public DateTime BootTime { get; private set; } = DateTime.UtcNow;
+        public string EndpointId { get; } = "urn:uuid:" + Guid.NewGuid();
 
         public StandInCamera Start()
         {
@@ -391,6 +393,73 @@ namespace CameraStandIn
             public string ContentType { get; }
             public string Body { get; }
             public List<string> Headers { get; } = new List<string>();
+        }
+    }
+
+    /// <summary>
+    /// Answers each WS-Discovery Probe sent to 127.0.0.1 on the given UDP port with one ProbeMatch
+    /// per hosted camera.
+    /// </summary>
+    public class DiscoveryResponder : IDisposable
+    {
+        private readonly UdpClient socket;
+        private readonly StandInCamera[] cameras;
+
+        public DiscoveryResponder(int port, params StandInCamera[] cameras)
+        {
+            this.cameras = cameras;
+            socket = new UdpClient(new IPEndPoint(IPAddress.Loopback, port));
+            Task.Run(Loop);
+        }
+
+        public void Dispose()
+        {
+            socket.Close();
+        }
+
+        private async Task Loop()
+        {
+            while (true)
+            {
+                UdpReceiveResult probe;
+                try
+                {
+                    probe = await socket.ReceiveAsync();
+                }
+                catch (Exception)
+                {
+                    return;
+                }
+                try
+                {
+                    XDocument request = XDocument.Parse(Encoding.UTF8.GetString(probe.Buffer));
+                    if (!request.Descendants().Any(e => e.Name.LocalName == "Probe"))
+                        continue;
+                    string messageId = request.Descendants().First(e => e.Name.LocalName == "MessageID").Value;
+                    foreach (StandInCamera camera in cameras)
+                    {
+                        byte[] answer = Encoding.UTF8.GetBytes(ProbeMatches(camera, messageId));
+                        await socket.SendAsync(answer, answer.Length, probe.RemoteEndPoint);
+                    }
+                }
+                catch (Exception)
+                {
+                }
+            }
+        }
+
+        private static string ProbeMatches(StandInCamera camera, string relatesTo)
+        {
+            string scopes = "onvif://www.onvif.org/type/video_encoder onvif://www.onvif.org/hardware/" + Uri.EscapeDataString(camera.Model)
+                + " onvif://www.onvif.org/name/" + Uri.EscapeDataString(camera.HostName) + " onvif://www.onvif.org/MAC/" + Uri.EscapeDataString(camera.MacAddress);
+            return "<?xml version=\"1.0\" encoding=\"utf-8\"?><s:Envelope xmlns:s=\"http://www.w3.org/2003/05/soap-envelope\" xmlns:a=\"http://schemas.xmlsoap.org/ws/2004/08/addressing\" "
+                + "xmlns:d=\"http://schemas.xmlsoap.org/ws/2005/04/discovery\" xmlns:dn=\"http://www.onvif.org/ver10/network/wsdl\"><s:Header>"
+                + $"<a:MessageID>uuid:{Guid.NewGuid()}</a:MessageID><a:RelatesTo>{SecurityElement.Escape(relatesTo)}</a:RelatesTo>"
+                + "<a:To>http://schemas.xmlsoap.org/ws/2004/08/addressing/role/anonymous</a:To><a:Action>http://schemas.xmlsoap.org/ws/2005/04/discovery/ProbeMatches</a:Action>"
+                + $"</s:Header><s:Body><d:ProbeMatches><d:ProbeMatch><a:EndpointReference><a:Address>{camera.EndpointId}</a:Address></a:EndpointReference>"
+                + $"<d:Types>dn:NetworkVideoTransmitter</d:Types><d:Scopes>{SecurityElement.Escape(scopes)}</d:Scopes>"
+                + $"<d:XAddrs>http://{camera.IpAddress}:{camera.HttpPort}/onvif/device_service</d:XAddrs><d:MetadataVersion>1</d:MetadataVersion>"
+                + "</d:ProbeMatch></d:ProbeMatches></s:Body></s:Envelope>";
         }
     }
 }

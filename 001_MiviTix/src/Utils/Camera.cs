@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Optimagui;
-using ValnebexDevice.Utils;
 
 namespace MiviTix.Utils
 {

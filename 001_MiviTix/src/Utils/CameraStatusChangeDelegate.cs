@@ -1,4 +1,3 @@
-using MiviTix.Utils.Enum;
 
 namespace MiviTix.Utils
 {

@@ -2,6 +2,7 @@ using System.ComponentModel;
 using System.Net;
 using System.Net.NetworkInformation;
 using VIManager;
+using CameraManufacturer = VIManager.CameraManufacturer;
 
 namespace MiviTix.Utils
 {
