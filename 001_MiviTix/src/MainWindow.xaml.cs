@@ -1,9 +1,13 @@
+using System;
 using System.Collections.Generic;
+using System.IO;
+using System.IO.Compression;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using MiviTix.Utils;
+using VIManager;
 
 namespace MiviTix
 {
@@ -128,6 +132,118 @@ namespace MiviTix
                 new ChangeCredentials(userName, password, defaultDevices, true) { Owner = this }.ShowDialog();
                 ApplyFilter();
             }
+        }
+    
+        private static DeviceInputsInfo Inputs(DEVICE_INFO device)
+        {
+            return new DeviceInputsInfo(device.DeviceUserName, device.DevicePassword, device.strIpAddress, device.Port,
+                device.Gateway1?.ToString(), device.Subnet1?.ToString(), device.ManufactureType, device.IPMode);
+        }
+
+        /// <summary>
+        /// Offers the library files that fit the checked devices, then the devices the chosen file
+        /// fits; each of those is upgraded, and after its expected down time its new version is read
+        /// back.
+        /// </summary>
+        private async void btnUpgradeFirmware_Click(object sender, RoutedEventArgs e)
+        {
+            List<DEVICE_INFO> devices = CheckedDevices();
+            var filesOfDevice = new Dictionary<DEVICE_INFO, List<string>>();
+            foreach (DEVICE_INFO device in devices)
+            {
+                var firmware = deviceManager.dictModelFirmware.FirstOrDefault(t => t.Value.DeviceModels.Contains(device.ProductName));
+                if (firmware.Key != null)
+                {
+                    filesOfDevice[device] = deviceManager.GetFirmwareList(firmware.Key, out string pattern, firmware.Value.manufactureType) ?? new List<string>();
+                }
+            }
+            var chooseFile = new UpgradeFirmware(filesOfDevice.Values.SelectMany(files => files).Distinct().ToList(), false, null, null) { Owner = this };
+            chooseFile.ShowDialog();
+            if (!chooseFile.IsUpgradeFile)
+            {
+                return;
+            }
+            string firmwareFile = chooseFile.selectedFirmwareFile;
+            List<DEVICE_INFO> applicable = filesOfDevice.Where(t => t.Value.Contains(firmwareFile)).Select(t => t.Key).ToList();
+            var confirm = new UpgradeFirmware(applicable.Select(device => device.strIpAddress).ToList(), true,
+                applicable.Count.ToString(), devices.Count.ToString()) { Owner = this };
+            confirm.ShowDialog();
+            if (!confirm.IsUpgradeDevice)
+            {
+                return;
+            }
+            byte[] image = File.ReadAllBytes(Path.Combine(AppDomain.CurrentDomain.BaseDirectory + "Firmware_Library_Uploads", firmwareFile));
+            FirmwareUpgradeResponse[] responses = await Task.WhenAll(applicable.Select(device => deviceManager.UpgradeFirmware(Inputs(device), firmwareFile, image)));
+            string outcome = string.Join(Environment.NewLine, applicable.Select((device, i) =>
+                device.strIpAddress + ": " + (responses[i].IsFirmwareUpgraded ? "firmware uploaded, the device is restarting" : responses[i].ResponseMessage ?? "upgrade failed")));
+            new CustomMessageBox(outcome, false, responses.Any(r => !r.IsFirmwareUpgraded), DisplayMessages.FirmwareProgress) { Owner = this }.ShowDialog();
+            await Task.WhenAll(Enumerable.Range(0, applicable.Count).Where(i => responses[i].IsFirmwareUpgraded).Select(async i =>
+            {
+                DEVICE_INFO device = applicable[i];
+                TimeSpan downTime = responses[i].ExpectedDownTime - DateTime.Now;
+                if (downTime > TimeSpan.Zero)
+                {
+                    await Task.Delay(downTime);
+                }
+                FirmwareUpgradeResponse readBack = await deviceManager.UpgradeFirmware(Inputs(device), string.Empty, new byte[0]);
+                if (readBack.IsFirmwareUpgraded && !string.IsNullOrEmpty(readBack.UpgradedFirmwareVersion))
+                {
+                    device.FirmwareVersion = readBack.UpgradedFirmwareVersion;
+                }
+                deviceManager.CheckFirmwareUpgrades(device.strIpAddress);
+            }));
+            ApplyFilter();
+        }
+
+        /// <summary>
+        /// Replaces the firmware library with the files of a chosen zip file or folder, after
+        /// backing up the library and its definition file, and checks every device against it.
+        /// </summary>
+        private async void btnFirmwareLibrary_Click(object sender, RoutedEventArgs e)
+        {
+            var selection = new CustomFileFolderSelection { Owner = this };
+            if (selection.ShowDialog() != true)
+            {
+                return;
+            }
+            string source = selection.selectedFileFolderpath;
+            bool isFolder = selection.isFolderTabSelected;
+            string baseDirectory = AppDomain.CurrentDomain.BaseDirectory;
+            txtStatus.Text = DisplayMessages.LoadingLibrary;
+            await Task.Run(() =>
+            {
+                var backup = new UpdateFwLibAndDefinationFileHelper();
+                backup.backUpFwFileLibDefination(baseDirectory, 0);
+                backup.backUpFwFileLibDefination(baseDirectory, 1);
+                string library = Directory.CreateDirectory(baseDirectory + "Firmware_Library_Uploads").FullName;
+                Func<string, string> target = name => Path.Combine(
+                    string.Equals(name, "FirmwareLibrary.xml", StringComparison.OrdinalIgnoreCase) ? baseDirectory : library, name);
+                if (isFolder)
+                {
+                    foreach (string file in Directory.GetFiles(source))
+                    {
+                        File.Copy(file, target(Path.GetFileName(file)), true);
+                    }
+                }
+                else
+                {
+                    using (ZipArchive zip = ZipFile.OpenRead(source))
+                    {
+                        foreach (ZipArchiveEntry entry in zip.Entries.Where(entry => entry.Name.Length > 0))
+                        {
+                            entry.ExtractToFile(target(entry.Name), true);
+                        }
+                    }
+                }
+                deviceManager.dictModelFirmware.Clear();
+                deviceManager.LoadXml();
+                foreach (DEVICE_INFO device in deviceManager.lstDevice_Info.ToList())
+                {
+                    deviceManager.CheckFirmwareUpgrades(device.strIpAddress);
+                }
+            });
+            txtStatus.Text = string.Empty;
+            ApplyFilter();
         }
     }
 }

@@ -45,10 +45,10 @@ namespace MiviTix.Utils
                     //FW defination files back up
                     case 1:
                         // sourcePath is joined with no separator, so it must already end with one.
-                        string sourceFile = sourcePath + @"FirmWareLibrary.xml";
+                        string sourceFile = sourcePath + @"FirmwareLibrary.xml";
                         // Only the file name is kept, so the backup lands in the process's current
                         // directory rather than beside the source; e.g.
-                        // "FirmWareLibrary_05032024093015.XML".
+                        // "FirmwareLibrary_05032024093015.XML".
                         string destinationFile = new FileInfo(sourceFile)?.Name?.Split('.')[0] + "_" + DateTime.Now.ToString("ddMMyyyyhhmmss") + ".XML";
 
                         // A missing source is only logged and the method still returns true; false
