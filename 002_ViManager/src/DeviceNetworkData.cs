@@ -19,7 +19,6 @@ namespace ViManager
 
     public enum ErrorCode
     {
-        SUCCESS,
         FAILURE
     }
 

@@ -66,7 +66,7 @@ namespace ViManager.Tests
         {
             using (var camera = Camera("127.0.1.3"))
             {
-                var settings = new NetworkSettings { IpAddress = camera.IpAddress, Port = "8080", Gateway = "127.0.1.1", SubnetMask = "255.255.0.0", Ipmode = "Manual" };
+                var settings = new NetworkSettings { IpAddress = "127.0.1.30", Port = "8080", Gateway = "127.0.1.1", SubnetMask = "255.255.0.0", Ipmode = "Manual" };
                 var bootTime = camera.BootTime;
                 System.Threading.Thread.Sleep(20);
 
@@ -77,7 +77,7 @@ namespace ViManager.Tests
                 Assert.True(settings.IsGatewayChanged);
                 Assert.Equal("127.0.1.1", camera.Gateway);
                 Assert.True(settings.IsIPAddressChanged);
-                Assert.Equal(16, camera.PrefixLength);
+                Assert.Equal(("127.0.1.30", 16, false), (camera.Address, camera.PrefixLength, camera.Dhcp));
                 Assert.True(camera.BootTime > bootTime);
                 var inputs = Inputs(camera, "Secret1!");
                 Assert.Equal("255.255.0.0", Manager(camera, "Secret1!").ValidateUserCredentials(inputs).SubnetMask);
