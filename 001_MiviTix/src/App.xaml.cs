@@ -13,6 +13,7 @@ namespace MiviTix
         {
             // Wired networking is preferred over wireless; the PowerShell calls run off the UI thread.
             Task.Run(() => UpdateNetworkInterfacePriority.RunScriptForFetchAndUpdateNWInterfacePriority());
+            new MainWindow().Show();
         }
     }
 }
