@@ -154,7 +154,7 @@ namespace MiviTix
                 var firmware = deviceManager.dictModelFirmware.FirstOrDefault(t => t.Value.DeviceModels.Contains(device.ProductName));
                 if (firmware.Key != null)
                 {
-                    filesOfDevice[device] = deviceManager.GetFirmwareList(firmware.Key, out string pattern, firmware.Value.manufactureType) ?? new List<string>();
+                    filesOfDevice[device] = deviceManager.GetFirmwareList(firmware.Key, out _, firmware.Value.manufactureType) ?? new List<string>();
                 }
             }
             var chooseFile = new UpgradeFirmware(filesOfDevice.Values.SelectMany(files => files).Distinct().ToList(), false, null, null) { Owner = this };

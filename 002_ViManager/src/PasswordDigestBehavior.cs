@@ -13,7 +13,7 @@ namespace ViManager
     /// Signs every request with a WS-Security UsernameToken whose password is sent as a digest:
     /// Base64(SHA-1(nonce + created + password)), created being the device's own time.
     /// </summary>
-    public class PasswordDigestBehavior : IEndpointBehavior
+    public class PasswordDigestBehavior : IEndpointBehavior, IClientMessageInspector
     {
         private readonly string username;
         private readonly string password;
@@ -32,7 +32,7 @@ namespace ViManager
 
         public void ApplyClientBehavior(ServiceEndpoint endpoint, ClientRuntime clientRuntime)
         {
-            clientRuntime.ClientMessageInspectors.Add(new PasswordDigestMessageInspector(username, password, deviceTime));
+            clientRuntime.ClientMessageInspectors.Add(this);
         }
 
         public void ApplyDispatchBehavior(ServiceEndpoint endpoint, EndpointDispatcher endpointDispatcher)
@@ -43,33 +43,19 @@ namespace ViManager
         {
         }
 
-        private class PasswordDigestMessageInspector : IClientMessageInspector
+        public object BeforeSendRequest(ref Message request, IClientChannel channel)
         {
-            private readonly string username;
-            private readonly string password;
-            private readonly string created;
-
-            public PasswordDigestMessageInspector(string username, string password, string created)
+            byte[] nonce = new byte[16];
+            using (var rng = RandomNumberGenerator.Create())
             {
-                this.username = username;
-                this.password = password;
-                this.created = created;
+                rng.GetBytes(nonce);
             }
+            request.Headers.Add(new SecurityHeader(username, GetPasswordDigest(nonce, deviceTime, password), Convert.ToBase64String(nonce), deviceTime));
+            return null;
+        }
 
-            public object BeforeSendRequest(ref Message request, IClientChannel channel)
-            {
-                byte[] nonce = new byte[16];
-                using (var rng = RandomNumberGenerator.Create())
-                {
-                    rng.GetBytes(nonce);
-                }
-                request.Headers.Add(new SecurityHeader(username, GetPasswordDigest(nonce, created, password), Convert.ToBase64String(nonce), created));
-                return null;
-            }
-
-            public void AfterReceiveReply(ref Message reply, object correlationState)
-            {
-            }
+        public void AfterReceiveReply(ref Message reply, object correlationState)
+        {
         }
 
         /// <summary>

@@ -280,8 +280,9 @@ namespace CameraStandIn
                         break;
                     case "SetNetworkProtocols":
                         XElement http = Children(operation, "NetworkProtocols").FirstOrDefault(p => Text(p, "Name") == "HTTP");
-                        if (http != null && int.Parse(Text(http, "Port")) != HttpPort)
-                            Listen(int.Parse(Text(http, "Port")));
+                        int port = http == null ? HttpPort : int.Parse(Text(http, "Port"));
+                        if (port != HttpPort)
+                            Listen(port);
                         result = "";
                         break;
                     case "SystemReboot":
