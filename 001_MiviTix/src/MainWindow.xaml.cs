@@ -133,8 +133,23 @@ namespace MiviTix
                 ApplyFilter();
             }
         }
-    
-        private static DeviceInputsInfo Inputs(DEVICE_INFO device)
+
+        /// <summary>
+        /// Opens the network settings of the one checked device.
+        /// </summary>
+        private void btnNetworkSettings_Click(object sender, RoutedEventArgs e)
+        {
+            List<DEVICE_INFO> devices = CheckedDevices();
+            if (devices.Count != 1)
+            {
+                new CustomMessageBox("Please check one device", false, true, "Message") { Owner = this }.ShowDialog();
+                return;
+            }
+            new ChangeNetworkSettings(devices[0]) { Owner = this }.ShowDialog();
+            ApplyFilter();
+        }
+
+        internal static DeviceInputsInfo Inputs(DEVICE_INFO device)
         {
             return new DeviceInputsInfo(device.DeviceUserName, device.DevicePassword, device.strIpAddress, device.Port,
                 device.Gateway1?.ToString(), device.Subnet1?.ToString(), device.ManufactureType, device.IPMode);

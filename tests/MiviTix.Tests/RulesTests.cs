@@ -28,6 +28,26 @@ namespace MiviTix.Tests
             Assert.Equal(message.Length == 0, valid);
         }
 
+        [Theory]
+        [InlineData(null, "127.0.0.5", "255.255.255.0", "127.0.0.1", "80", "Please select IP Mode")]
+        [InlineData("Manual", "...", "255.255.255.0", "127.0.0.1", "80", "Please enter IP Address")]
+        [InlineData("Manual", "127.0.0.256", "255.255.255.0", "127.0.0.1", "80", "Invalid IP Address")]
+        [InlineData("Manual", "127.0.0.5", "...", "127.0.0.1", "80", "Please enter Subnet Mask")]
+        [InlineData("Manual", "127.0.0.5", "255.0.255.0", "127.0.0.1", "80", "Invalid ip Subnet Mask")]
+        [InlineData("Manual", "127.0.0.5", "255.255.255.0", "...", "80", "Please enter Gateway")]
+        [InlineData("Manual", "127.0.0.5", "255.255.255.0", "127.0.0", "80", "Invalid IP Gateway")]
+        [InlineData("Manual", "127.0.0.5", "255.255.255.0", "127.0.0.1", "", "Please enter Port")]
+        [InlineData("DHCP", "...", "...", "...", "0", "Invalid Port")]
+        [InlineData("DHCP", "...", "...", "...", "8080", "")]
+        [InlineData("Manual", "127.0.0.5", "255.255.255.0", "127.0.0.1", "80", "")]
+        public void ValidateNetworkSettings_GivesEachMessage(string ipMode, string ipAddress, string subnetMask, string gateway, string port, string message)
+        {
+            bool valid = ValidateControls.ValidateNetworkSettings(ipMode, ipAddress, subnetMask, gateway, port, out string error);
+
+            Assert.Equal(message, error);
+            Assert.Equal(message.Length == 0, valid);
+        }
+
         [Fact]
         public void RememberUserCredential_SavesReadsAndForgetsTheLogin()
         {
