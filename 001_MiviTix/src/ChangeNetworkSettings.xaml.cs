@@ -6,6 +6,7 @@ using System.Windows;
 using System.Windows.Input;
 using MiviTix.Utils;
 using VIManager;
+using static ViManager.utilities.Common;
 using static ViManager.utilities.IPAddressExtensions;
 
 namespace MiviTix
@@ -76,8 +77,7 @@ namespace MiviTix
                 if (manual)
                 {
                     device.IpAddress1 = IPAddress.Parse(settings.IpAddress);
-                    int.TryParse(settings.IpAddress.Replace(".", ""), out int ipNumber);
-                    device.IpAddress = ipNumber;
+                    device.IpAddress = GetDigits(settings.IpAddress);
                     device.Subnet1 = IPAddress.Parse(settings.SubnetMask);
                     changes.Add("IP Address: " + settings.IpAddress + ", Subnet Mask: " + settings.SubnetMask);
                 }

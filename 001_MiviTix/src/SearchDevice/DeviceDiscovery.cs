@@ -11,6 +11,7 @@ using System.Xml.Linq;
 using MiviTix.Utils;
 using VIManager.CameraManufacturer;
 using VIManager.Common;
+using static ViManager.utilities.Common;
 
 namespace MiviTix.SearchDevice
 {
@@ -93,13 +94,11 @@ namespace MiviTix.SearchDevice
                         continue;
                     }
                     List<string> scopes = Words(match, "Scopes").ToList();
-                    int ipNumber;
-                    int.TryParse(ipAddress.ToString().Replace(".", ""), out ipNumber);
                     var info = new DEVICE_INFO
                     {
                         IpAddress1 = ipAddress,
                         IpAddress2 = IPAddress.None,
-                        IpAddress = ipNumber,
+                        IpAddress = GetDigits(ipAddress.ToString()),
                         Port = uri.Port.ToString(),
                         ProductName = Scope(scopes, "hardware"),
                         ServerName = Scope(scopes, "name"),
