@@ -123,7 +123,7 @@ namespace ViManager
                 // protected and the normal authenticated path below runs.
                 try
                 {
-                    DeviceClient deviceWithOutpwd = this.CreateDeviceClientWithoutCredential(binding, deviceUri);
+                    using DeviceClient deviceWithOutpwd = this.CreateDeviceClientWithoutCredential(binding, deviceUri);
                     Log.Writelog($"Manufacturer-> Validate device without password");
                     User[] users = deviceWithOutpwd.GetUsers();
                     Log.Writelog($"Manufacturer-> Validate device without password got users entered username {deviceInputsInfo.Username}");
@@ -153,7 +153,7 @@ namespace ViManager
                 }
                 // Authenticated queries; any failure here goes to the outer catch and yields null,
                 // since netDate is still unset.
-                var device = this.CreateDeviceByWSAuthentication(deviceInputsInfo.Username, deviceInputsInfo.Password, binding, deviceUri);
+                using var device = this.CreateDeviceByWSAuthentication(deviceInputsInfo.Username, deviceInputsInfo.Password, binding, deviceUri);
                 Manufacturer = device.GetDeviceInformation(out Model, out FirmwareVersion, out SerialNumber, out HardwareId);
                 var lfBMsResponse = device.GetNetworkDefaultGateway();
                 var networkData = device.GetNetworkInterfaces();
@@ -568,6 +568,7 @@ namespace ViManager
                 {
                     DateTime serviceTime = GetDatetime(device.GetSystemDateAndTime());
                     Log.Writelog(" camera " + deviceUri + " Datetime " + serviceTime.ToString("yyyy-MM-ddTHH:mm:ssZ"));
+                    device.Close();
                     device = null;
                     device = new DeviceClient(binding, new System.ServiceModel.EndpointAddress(deviceUri.ToString()));
                     Log.Writelog(" camera " + deviceUri + " Username " + usernameParam);
@@ -694,7 +695,7 @@ namespace ViManager
                     }
                 }
 
-                HttpClient client = new HttpClient();
+                using HttpClient client = new HttpClient();
                 // Firmware images are large and the device may be slow to accept them, hence the
                 // long timeout.
                 client.Timeout = TimeSpan.FromMinutes(30.0); // Timeout in 30 minutes
@@ -825,7 +826,8 @@ namespace ViManager
                         var nonce = challengeData["nonce"];
                         Log.Writelog("Manufacturer->UpgradeFirmware()-> Unauthorize response received new request nonce ");
 
-                        var algorithm = challengeData["algorithm"];
+                        // A challenge without the field means MD5 (RFC 2617).
+                        var algorithm = challengeData["algorithm"] ?? "MD5";
                         Log.Writelog("Manufacturer->UpgradeFirmware()-> Unauthorize response received new request algorithm " + algorithm);
 
                         string uri = request?.RequestUri?.PathAndQuery;
@@ -873,10 +875,10 @@ namespace ViManager
                 Log.Writelog("Manufacturer->UpgradeFirmware()->  ReadAsStringAsync() request result  : " + response);
                 var getDigitsFromStr = Common.GetDigits(response);
 
-                // Success needs both the body to contain "200" or "OK" and a success status code;
-                // the body check runs first, so a failing status with a body without either token
-                // is reported as an unsupported file.
-                if (!response.Contains("200") && response.IndexOf("OK", StringComparison.OrdinalIgnoreCase) < 0)
+                // A success status code means the device took the image, whatever its body says; a
+                // failing status with a body without "200" or "OK" is reported as an unsupported
+                // file, any other failing status by its reason phrase.
+                if (!partialResponse.IsSuccessStatusCode && !response.Contains("200") && response.IndexOf("OK", StringComparison.OrdinalIgnoreCase) < 0)
                 {
                     firmwareUpgradeResponse.ResponseMessage = "Unsupported firmware file";
                     return firmwareUpgradeResponse;

@@ -56,6 +56,10 @@ namespace CameraStandIn
         public bool Dhcp { get; set; }
         public string UploadDelay { get; set; } = "PT0S";
         public string ExpectedDownTime { get; set; } = "PT1S";
+        /// <summary>The algorithm the upload's digest challenge names; null leaves the field out.</summary>
+        public string DigestAlgorithm { get; set; } = "MD5";
+        /// <summary>The body of the answer to an accepted upload.</summary>
+        public string UploadAnswer { get; set; } = "OK";
         public DateTime BootTime { get; private set; } = DateTime.UtcNow;
         public string EndpointId { get; } = "urn:uuid:" + Guid.NewGuid();
 
@@ -180,12 +184,12 @@ namespace CameraStandIn
                     string nonce = Guid.NewGuid().ToString("N");
                     nonces.Add(nonce);
                     var challenge = new Response(401, "Unauthorized", "text/plain", "Unauthorized");
-                    challenge.Headers.Add("WWW-Authenticate: Digest realm=\"" + Realm + "\", nonce=\"" + nonce + "\", qop=\"auth\", algorithm=MD5");
+                    challenge.Headers.Add("WWW-Authenticate: Digest realm=\"" + Realm + "\", nonce=\"" + nonce + "\", qop=\"auth\"" + (DigestAlgorithm == null ? "" : ", algorithm=" + DigestAlgorithm));
                     return challenge;
                 }
                 FirmwareVersion = Encoding.UTF8.GetString(body).Trim();
                 BootTime = DateTime.UtcNow;
-                return new Response(200, "OK", "text/plain", "OK");
+                return new Response(200, "OK", "text/plain", UploadAnswer);
             }
         }
 

@@ -100,6 +100,13 @@ namespace ViManager.Tests
                 Assert.True(readBack.IsFirmwareUpgraded);
                 Assert.Equal("V1.3.0", readBack.UpgradedFirmwareVersion);
 
+                // A challenge without algorithm means MD5; a plain 200 with another body is success too.
+                camera.DigestAlgorithm = null;
+                Assert.True((await manager.UpgradeDeviceFirmware(inputs, "DOME_V1.3.1.bin", Encoding.UTF8.GetBytes("V1.3.1"))).IsFirmwareUpgraded);
+                camera.UploadAnswer = "";
+                Assert.True((await manager.UpgradeDeviceFirmware(inputs, "DOME_V1.3.2.bin", Encoding.UTF8.GetBytes("V1.3.2"))).IsFirmwareUpgraded);
+                Assert.Equal("V1.3.2", camera.FirmwareVersion);
+
                 FirmwareUpgradeResponse empty = await manager.UpgradeDeviceFirmware(inputs, "DOME_V1.4.0.bin", new byte[0]);
                 Assert.False(empty.IsFirmwareUpgraded);
                 Assert.Equal("Invalid File", empty.ResponseMessage);
