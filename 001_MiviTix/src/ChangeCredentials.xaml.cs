@@ -277,10 +277,13 @@ namespace MiviTix
                             continue;
                         }
 
+                        DEVICE_INFO known = _deviceManager.lstDevice_Info.First(v => v.strIpAddress == ip.ToString());
                         DEVICE_INFO dEVICE_INFO = new DEVICE_INFO();
                         {
                             dEVICE_INFO.IpAddress1 = ip;
                             dEVICE_INFO.DevicePassword = values[1];
+                            dEVICE_INFO.Port = known.Port;
+                            dEVICE_INFO.ManufactureType = known.ManufactureType;
                         };
                         deviceList.Add(dEVICE_INFO);
                     }

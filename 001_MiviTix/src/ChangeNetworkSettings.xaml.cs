@@ -6,7 +6,6 @@ using System.Windows;
 using System.Windows.Input;
 using MiviTix.Utils;
 using VIManager;
-using static ViManager.utilities.Common;
 using static ViManager.utilities.IPAddressExtensions;
 
 namespace MiviTix
@@ -77,7 +76,7 @@ namespace MiviTix
                 if (manual)
                 {
                     device.IpAddress1 = IPAddress.Parse(settings.IpAddress);
-                    device.IpAddress = GetDigits(settings.IpAddress);
+                    device.IpAddress = settings.IpAddress.GetIpNumber();
                     device.Subnet1 = IPAddress.Parse(settings.SubnetMask);
                     changes.Add("IP Address: " + settings.IpAddress + ", Subnet Mask: " + settings.SubnetMask);
                 }

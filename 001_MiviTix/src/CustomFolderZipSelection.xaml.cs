@@ -132,9 +132,9 @@ namespace MiviTix
 
         private void txtfilename_PreviewTextInput(object sender, TextCompositionEventArgs e)
         {
-            // Checks the stored path rather than the displayed text, so a path chosen earlier
-            // still enables OK.
-            if (string.IsNullOrWhiteSpace(selectedFileFolderpath) || selectedFileFolderpath == "No file choosen")
+            // Checks the displayed text, which a tab switch resets, so only a path chosen in the
+            // current mode enables OK.
+            if (string.IsNullOrWhiteSpace(txtfilename.Text) || txtfilename.Text == "No file choosen")
             {
                 btnOk.IsEnabled = false;
             }

@@ -440,16 +440,13 @@ namespace MiviTix
                 endIP = string.Empty;
             }
 
-            int startIPValue = 0;
-            int endIPValue = 0;
+            long startIPValue = 0;
+            long endIPValue = 0;
 
             if (!string.IsNullOrEmpty(startIP) && !string.IsNullOrEmpty(endIP))
             {
-                startIP = startIP.Replace(".", "");
-                endIP = endIP.Replace(".", "");
-
-                startIPValue = Convert.ToInt32(startIP);
-                endIPValue = Convert.ToInt32(endIP);
+                startIPValue = startIP.GetIpNumber();
+                endIPValue = endIP.GetIpNumber();
             }
 
             var topviewOnes = lstDevice_Info.Where(v => v.ProductName.IndexOf("next", StringComparison.OrdinalIgnoreCase) >= 0).ToList();
@@ -639,6 +636,7 @@ namespace MiviTix
                             lstDevices = new DEVICE_INFO()
                             {
                                 IpAddress1 = System.Net.IPAddress.Parse(info.IpAddress),
+                                IpAddress = info.IpAddress.GetIpNumber(),
                                 Port = Port
                             };
                             lstDevice_Info.Add(lstDevices);
@@ -737,7 +735,7 @@ namespace MiviTix
                 {
                     lstDevice_Info.Where(w => w.strIpAddress == ipAddress).ToList().ForEach(w => {
                         w.IsAuthorized = false;
-                        w.DevicePassword = newPassword;
+                        w.DevicePassword = globalPassword;
                         w.DeviceNotAuthorized = "Failed to change device credentials";
                     });
                 }
@@ -874,14 +872,22 @@ namespace MiviTix
                 string urlFormat = "http://{0}/cgi-bin/initpwd.cgi";
                 foreach (DEVICE_INFO dev in devices)
                 {
-                    Uri url = new Uri(string.Format(urlFormat, dev.strIpAddress));
-                    HttpClient client = new HttpClient();
-                    HttpRequestMessage req = new HttpRequestMessage(HttpMethod.Get, url);
-                    client.Timeout = new TimeSpan(0, 0, 10);
-                    var res = await client.SendAsync(req);
-                    if (res.StatusCode == System.Net.HttpStatusCode.OK)
+                    try
                     {
-                        defaultDevices.Add(dev);
+                        Uri url = new Uri(string.Format(urlFormat, dev.strIpAddress));
+                        using HttpClient client = new HttpClient();
+                        using HttpRequestMessage req = new HttpRequestMessage(HttpMethod.Get, url);
+                        client.Timeout = new TimeSpan(0, 0, 10);
+                        using var res = await client.SendAsync(req);
+                        if (res.StatusCode == System.Net.HttpStatusCode.OK)
+                        {
+                            defaultDevices.Add(dev);
+                        }
+                    }
+                    catch (Exception ex)
+                    {
+                        // An unreachable device is not in default state; the others are still checked.
+                        Common.Log.LogExp(ex, "DeviceManager-> GetDefaultNextDevices() " + dev.strIpAddress + " exception ->", true);
                     }
                 }
             }
@@ -899,9 +905,10 @@ namespace MiviTix
             try
             {
                 Uri url = new Uri(string.Format(urlFrmtReset, ipAddress, Uri.EscapeDataString(newPassword ?? string.Empty)));
-                HttpClient client = new HttpClient();
-                HttpRequestMessage req = new HttpRequestMessage(HttpMethod.Post, url);
-                if (client.SendAsync(req).Result.StatusCode == System.Net.HttpStatusCode.OK)
+                using HttpClient client = new HttpClient();
+                using HttpRequestMessage req = new HttpRequestMessage(HttpMethod.Post, url);
+                using HttpResponseMessage res = client.SendAsync(req).Result;
+                if (res.StatusCode == System.Net.HttpStatusCode.OK)
                 {
                     return true;
                 }

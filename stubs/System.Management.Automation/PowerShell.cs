@@ -12,7 +12,7 @@ using System.Net;
 
 namespace System.Management.Automation
 {
-    public sealed class PowerShell
+    public sealed class PowerShell : IDisposable
     {
         private static readonly object sync = new object();
         private static readonly Dictionary<int, int> routeMetrics = new Dictionary<int, int>();
@@ -39,6 +39,11 @@ namespace System.Management.Automation
         {
             parameters.Add(new CommandParameter(parameterName, value));
             return this;
+        }
+
+        /// <summary>This stand-in holds no runspace, so there is nothing to release.</summary>
+        public void Dispose()
+        {
         }
 
         public Collection<PSObject> Invoke()

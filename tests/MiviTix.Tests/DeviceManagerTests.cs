@@ -5,6 +5,7 @@ using System.Net;
 using System.Threading.Tasks;
 using CameraStandIn;
 using MiviTix.Utils;
+using ViManager.utilities;
 using VIManager.CameraManufacturer;
 using Xunit;
 
@@ -27,7 +28,7 @@ namespace MiviTix.Tests
         {
             return new DEVICE_INFO
             {
-                IpAddress1 = IPAddress.Parse(ip), IpAddress = int.Parse(ip.Replace(".", "")), ProductName = model,
+                IpAddress1 = IPAddress.Parse(ip), IpAddress = ip.GetIpNumber(), ProductName = model,
                 ManufactureType = type, FirmwareVersion = firmware, Port = "80"
             };
         }
@@ -79,6 +80,8 @@ namespace MiviTix.Tests
             Assert.Equal(new[] { "127.0.3.5", "127.0.3.9" }, ShownIps());
             manager.SearchDevices(true, false, false, "127.0.3.2", "127.0.3.5", true, "");
             Assert.Equal(new[] { "127.0.3.2", "127.0.3.5" }, ShownIps());
+            manager.SearchDevices(true, false, false, "127.0.3.2", "127.100.100.100", true, "");
+            Assert.Equal(new[] { "127.0.3.2", "127.0.3.5", "127.0.3.9" }, ShownIps());
             manager.SearchDevices(true, false, false, "...", "...", false, "dome");
             Assert.Equal(new[] { "127.0.3.1" }, ShownIps());
             manager.SearchDevices(true, false, false, "...", "...", false, "127.0.3.9", true);
@@ -106,7 +109,7 @@ namespace MiviTix.Tests
             using (var configured = Camera("127.0.2.12", "NEXT-1", "00:50:1A:00:00:12"))
             using (var onvif = new StandInCamera("127.0.2.13") { DefaultState = true }.Start())
             {
-                var rows = new List<DEVICE_INFO> { Row("127.0.2.11", "NEXT-1", ManufactureType.Next), Row("127.0.2.12", "NEXT-1", ManufactureType.Next),
+                var rows = new List<DEVICE_INFO> { Row("127.0.2.14", "NEXT-1", ManufactureType.Next), Row("127.0.2.11", "NEXT-1", ManufactureType.Next), Row("127.0.2.12", "NEXT-1", ManufactureType.Next),
                     Row("127.0.2.13", "DOME-2", ManufactureType.Onvif) };
 
                 List<DEVICE_INFO> defaults = await manager.GetDefaultNextDevices(rows);
@@ -133,6 +136,7 @@ namespace MiviTix.Tests
                 DEVICE_INFO row = manager.lstDevice_Info.Single();
                 Assert.False(row.IsAuthorized);
                 Assert.Equal("Failed to change device credentials", row.DeviceNotAuthorized);
+                Assert.Equal("wrong", row.DevicePassword);
                 Assert.Equal("Secret1!", camera.Users["admin"]);
             }
         }

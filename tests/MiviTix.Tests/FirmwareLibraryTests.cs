@@ -23,18 +23,21 @@ namespace MiviTix.Tests
             File.WriteAllText(Path.Combine(library, "DOME_V1.3.0.bin"), "V1.3.0");
             File.WriteAllText(appFolder + "FirmwareLibrary.xml", "<FirmWareLibrary/>");
             var oldBackups = Directory.GetDirectories(appFolder, "Firmware_Library_Uploads_*").ToList();
-            var oldDefinitions = Directory.GetFiles(Environment.CurrentDirectory, "FirmwareLibrary_*.XML").ToList();
+            var oldDefinitions = Directory.GetFiles(appFolder, "FirmwareLibrary_*.XML").ToList();
             var helper = new UpdateFwLibAndDefinationFileHelper();
+            // A file dialog may have moved the process's current directory elsewhere.
+            Environment.CurrentDirectory = Path.GetTempPath();
 
             Assert.True(helper.backUpFwFileLibDefination(appFolder, 0));
             Assert.True(helper.backUpFwFileLibDefination(appFolder, 1));
+            Environment.CurrentDirectory = appFolder;
 
             Assert.False(Directory.Exists(library));
             string backup = Assert.Single(Directory.GetDirectories(appFolder, "Firmware_Library_Uploads_*").Except(oldBackups));
             Assert.Matches(@"_\d{14}$", backup);
             Assert.True(File.Exists(Path.Combine(backup, "DOME_V1.3.0.bin")));
             Assert.False(File.Exists(appFolder + "FirmwareLibrary.xml"));
-            string definition = Assert.Single(Directory.GetFiles(Environment.CurrentDirectory, "FirmwareLibrary_*.XML").Except(oldDefinitions));
+            string definition = Assert.Single(Directory.GetFiles(appFolder, "FirmwareLibrary_*.XML").Except(oldDefinitions));
             File.Delete(definition);
             Directory.Delete(backup, true);
 

@@ -78,6 +78,8 @@ namespace MiviTix.Tests
                 Assert.Contains(adapter.NextHop, wired.SelectMany(nic => nic.GetIPProperties().GatewayAddresses).Select(g => g.Address.ToString()));
                 Assert.True(adapter.index > 0);
             }
+            // With no wireless adapter there is nothing to lower.
+            Assert.False((bool)typeof(UpdateNetworkInterfacePriority).GetField("isWirelessPriorityUpdated", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null));
         }
     }
 }

@@ -71,7 +71,7 @@ namespace MiviTix.NetworkInterfaceConfig
                 }
 
                 // Run PowerShell script through Microsoft.PowerShell.Management.NetRoute; PowerShell command: Get-NetRoute | Format-Table
-                PowerShell powerShell = PowerShell.Create();
+                using PowerShell powerShell = PowerShell.Create();
                 // Without parameters Get-NetRoute returns every route, so one interface can appear
                 // in many rows.
                 powerShell.AddCommand("Get-NetRoute");
@@ -193,8 +193,8 @@ namespace MiviTix.NetworkInterfaceConfig
                         }
                     }
                 }
-                // If any Ethernet metric is not lower than the WiFi one then HIGH priority must be set to Ethernet
-                if (wifiRouteMetric <= ethernetRouteMetric || wifiInterfaceMetric <= ethernetInterfaceMetric)
+                // With both a wired and a wireless adapter found, if any Ethernet metric is not lower than the WiFi one then HIGH priority must be set to Ethernet
+                if (indexEthernet != 0 && indexWifi != 0 && (wifiRouteMetric <= ethernetRouteMetric || wifiInterfaceMetric <= ethernetInterfaceMetric))
                 {
                     // Command for updating network adapter priority
                     string command = "";
@@ -238,13 +238,13 @@ namespace MiviTix.NetworkInterfaceConfig
                     if (commandParameters.Any())
                     {
                         // Run script to update network adapter priority
-                        PowerShell powerShell = PowerShell.Create();
+                        using PowerShell powerShell = PowerShell.Create();
                         // Parameter order is fixed: [0] index, [1] route metric, [2] interface
                         // metric. The interface metric is set through Set-NetIPInterface.
                         powerShell.AddCommand("Set-NetIPInterface").AddParameter(commandParameters[0].Name, commandParameters[0].Value).AddParameter(commandParameters[2].Name, commandParameters[2].Value);
                         powerShell.Invoke();
 
-                        PowerShell powerShellForRouteMetric = PowerShell.Create();
+                        using PowerShell powerShellForRouteMetric = PowerShell.Create();
                         // The route metric is set separately with Set-NetRoute on the same
                         // interface index.
                         powerShellForRouteMetric.AddCommand("Set-NetRoute").AddParameter(commandParameters[0].Name, commandParameters[0].Value).AddParameter(commandParameters[1].Name, commandParameters[1].Value);

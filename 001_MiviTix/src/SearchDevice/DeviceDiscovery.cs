@@ -11,7 +11,7 @@ using System.Xml.Linq;
 using MiviTix.Utils;
 using VIManager.CameraManufacturer;
 using VIManager.Common;
-using static ViManager.utilities.Common;
+using ViManager.utilities;
 
 namespace MiviTix.SearchDevice
 {
@@ -98,7 +98,7 @@ namespace MiviTix.SearchDevice
                     {
                         IpAddress1 = ipAddress,
                         IpAddress2 = IPAddress.None,
-                        IpAddress = GetDigits(ipAddress.ToString()),
+                        IpAddress = ipAddress.ToString().GetIpNumber(),
                         Port = uri.Port.ToString(),
                         ProductName = Scope(scopes, "hardware"),
                         ServerName = Scope(scopes, "name"),

@@ -29,7 +29,7 @@ namespace MiviTix.Utils
         /// Integer form of an address, kept separately from ipAddress1. The two are never
         /// synchronised by this class.
         /// </summary>
-        private int ipAddress;
+        private long ipAddress;
         private string strMacAddress;
         private CameraManufacturer.ManufactureType manufactureType;
 
@@ -67,7 +67,7 @@ namespace MiviTix.Utils
         /// parameter, so it starts null; DeviceNotAuthorized then reads "Not Authorized" while
         /// unauthorized and null while authorized. The manufacturer type defaults to UNKNOWN.
         /// </summary>
-        public DEVICE_INFO(string serverName, string productName, PhysicalAddress macAddress, IPAddress ipAddress1, IPAddress subnet1, IPAddress gateway1, IPAddress ipAddress2, IPAddress subnet2, IPAddress gateway2, string codeVersion, string bootTime, string manufacturer1, int ipAddress, string strMacAddress, string model, string firmwareVersion, string serialNumber, string hardwareId, bool isAuthorized, string deviceUserName, string devicePassword, string port, string ipMode, bool isFirmwareUpgrade, bool isFirmwareAvailableInLibrary, string remark, CameraManufacturer.ManufactureType manufacturerType = CameraManufacturer.ManufactureType.UNKNOWN)
+        public DEVICE_INFO(string serverName, string productName, PhysicalAddress macAddress, IPAddress ipAddress1, IPAddress subnet1, IPAddress gateway1, IPAddress ipAddress2, IPAddress subnet2, IPAddress gateway2, string codeVersion, string bootTime, string manufacturer1, long ipAddress, string strMacAddress, string model, string firmwareVersion, string serialNumber, string hardwareId, bool isAuthorized, string deviceUserName, string devicePassword, string port, string ipMode, bool isFirmwareUpgrade, bool isFirmwareAvailableInLibrary, string remark, CameraManufacturer.ManufactureType manufacturerType = CameraManufacturer.ManufactureType.UNKNOWN)
         {
             this.serverName = serverName;
             this.productName = productName;
@@ -316,7 +316,7 @@ namespace MiviTix.Utils
             }
         }
 
-        public int IpAddress
+        public long IpAddress
         {
             get { return ipAddress; }
             set

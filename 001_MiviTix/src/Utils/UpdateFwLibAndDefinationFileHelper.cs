@@ -24,11 +24,9 @@ namespace MiviTix.Utils
                         // path.
                         string sourceFolderPath = AppDomain.CurrentDomain.BaseDirectory + "Firmware_Library_Uploads";
 
-                        // The timestamp suffix keeps repeated backups apart; "hh" is the 12-hour
-                        // clock with no AM/PM, so runs twelve hours apart in one day produce the
-                        // same name and the move then throws.
+                        // The timestamp suffix (24-hour clock) keeps repeated backups apart.
                         string destinationFolderPath = new DirectoryInfo(sourcePath + @"\Firmware_Library_Uploads").FullName
-                                            + "_" + DateTime.Now.ToString("ddMMyyyyhhmmss");
+                                            + "_" + DateTime.Now.ToString("ddMMyyyyHHmmss");
 
                         if (Directory.Exists(sourceFolderPath))
                         {
@@ -46,10 +44,9 @@ namespace MiviTix.Utils
                     case 1:
                         // sourcePath is joined with no separator, so it must already end with one.
                         string sourceFile = sourcePath + @"FirmwareLibrary.xml";
-                        // Only the file name is kept, so the backup lands in the process's current
-                        // directory rather than beside the source; e.g.
-                        // "FirmwareLibrary_05032024093015.XML".
-                        string destinationFile = new FileInfo(sourceFile)?.Name?.Split('.')[0] + "_" + DateTime.Now.ToString("ddMMyyyyhhmmss") + ".XML";
+                        // The backup lands beside the source; e.g.
+                        // "FirmwareLibrary_05032024213015.XML".
+                        string destinationFile = sourcePath + new FileInfo(sourceFile)?.Name?.Split('.')[0] + "_" + DateTime.Now.ToString("ddMMyyyyHHmmss") + ".XML";
 
                         // A missing source is only logged and the method still returns true; false
                         // means an exception was thrown.

@@ -17,12 +17,12 @@ namespace MiviTix.Utils
         {
             string upTime = "";
             TimeSpan t = TimeSpan.FromSeconds(sec);
-            // The day prefix appears only strictly above one day; exactly 86400 seconds shows as
-            // "00:00:00" because hh drops the day part.
-            if (sec > 86400)
+            // The day prefix appears from one day on, since hh drops the day part; e.g. 86400
+            // seconds gives "1 Day 00:00:00".
+            if (sec >= 86400)
             {
-                // Above two days the plural is used; e.g. 200000 seconds gives "2 Days 07:33:20".
-                if (sec > 172800)
+                // From two days on the plural is used; e.g. 200000 seconds gives "2 Days 07:33:20".
+                if (sec >= 172800)
                 {
                     upTime = t.ToString(@"%d") + " Days " + t.ToString(@"hh\:mm\:ss");
                 }
