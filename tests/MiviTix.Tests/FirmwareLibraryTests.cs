@@ -26,11 +26,12 @@ namespace MiviTix.Tests
             var oldDefinitions = Directory.GetFiles(appFolder, "FirmwareLibrary_*.XML").ToList();
             var helper = new UpdateFwLibAndDefinationFileHelper();
             // A file dialog may have moved the process's current directory elsewhere.
+            string currentDirectory = Environment.CurrentDirectory;
             Environment.CurrentDirectory = Path.GetTempPath();
 
             Assert.True(helper.backUpFwFileLibDefination(appFolder, 0));
             Assert.True(helper.backUpFwFileLibDefination(appFolder, 1));
-            Environment.CurrentDirectory = appFolder;
+            Environment.CurrentDirectory = currentDirectory;
 
             Assert.False(Directory.Exists(library));
             string backup = Assert.Single(Directory.GetDirectories(appFolder, "Firmware_Library_Uploads_*").Except(oldBackups));
