@@ -87,11 +87,11 @@ namespace ViManager
         /// <summary>
         /// Returns null when the device is one of the excluded models or when a non-default login
         /// is tried against a device that lists users without authentication. Returns a partly
-        /// filled object when a step after line 148 throws, because the outer catch keeps netDate.
+        /// filled object when a step after netData is created throws, because the outer catch keeps it.
         /// </summary>
         internal virtual DeviceNetworkData ValidateCredentials(DeviceInputsInfo deviceInputsInfo)
         {
-            DeviceNetworkData netDate = null;
+            DeviceNetworkData netData = null;
             try
             {
                 string Manufacturer;
@@ -119,7 +119,7 @@ namespace ViManager
                     binding.SendTimeout = TimeSpan.FromMilliseconds(30000);
                 }
                 // Probe without credentials first. If GetUsers answers unauthenticated, only the
-                // exact pair on line 118 is accepted. If the call throws, the device is treated as
+                // default pair ADMIN/1234 is accepted. If the call throws, the device is treated as
                 // protected and the normal authenticated path below runs.
                 try
                 {
@@ -152,10 +152,10 @@ namespace ViManager
                     Log.Writelog($"Manufacturer-> Not a default device ValidateCredentials {ex.ToString()}");
                 }
                 // Authenticated queries; any failure here goes to the outer catch and yields null,
-                // since netDate is still unset.
+                // since netData is still unset.
                 using var device = this.CreateDeviceByWSAuthentication(deviceInputsInfo.Username, deviceInputsInfo.Password, binding, deviceUri);
                 Manufacturer = device.GetDeviceInformation(out Model, out FirmwareVersion, out SerialNumber, out HardwareId);
-                var lfBMsResponse = device.GetNetworkDefaultGateway();
+                var gatewayResponse = device.GetNetworkDefaultGateway();
                 var networkData = device.GetNetworkInterfaces();
                 var hostNameData = device.GetHostname();
                 Log.Writelog($"Manufacturere {Manufacturer} model {Model} Firmware {FirmwareVersion}");
@@ -164,12 +164,12 @@ namespace ViManager
                 {
                     return null;
                 }
-                netDate = new DeviceNetworkData();
-                if ((lfBMsResponse != null) && (lfBMsResponse.IPv4Address != null))
+                netData = new DeviceNetworkData();
+                if ((gatewayResponse != null) && (gatewayResponse.IPv4Address != null))
                 {
                     // Only the first IPv4 gateway is used.
-                    string getway = lfBMsResponse.IPv4Address[0];
-                    netDate.NetworkDefaultGateway = getway;
+                    string gateway = gatewayResponse.IPv4Address[0];
+                    netData.NetworkDefaultGateway = gateway;
                 }
                 else
                 {
@@ -179,13 +179,13 @@ namespace ViManager
                 {
                     Log.Writelog($"------networkData.Length------{networkData.Length}");
                     // Assumes at least one interface; an empty array throws here and the caller
-                    // gets netDate with only the gateway set.
+                    // gets netData with only the gateway set.
                     bool isDhcp = networkData[0].IPv4.Config.DHCP;
                     Log.Writelog($"Camera + {deviceInputsInfo.IpAddress} is isDHCP {isDhcp}");
                     string macAddress = networkData[0].Info?.HwAddress;
                     Log.Writelog("Camera " + deviceInputsInfo.IpAddress + "macAddress " + macAddress);
-                    netDate.IsDHCP = isDhcp;
-                    netDate.MacAddress = macAddress;
+                    netData.IsDHCP = isDhcp;
+                    netData.MacAddress = macAddress;
                     int Prefix = 0;
                     // A manual address takes precedence over the DHCP-assigned one.
                     if (networkData.Length != 0 &&
@@ -201,33 +201,33 @@ namespace ViManager
                         Log.Writelog($"Prefix from DHCP { Prefix.ToString()}");
                     }
                     Log.Writelog($"Camera {deviceInputsInfo.IpAddress} macAddress {macAddress} prefix {Prefix.ToString()} Firmware {FirmwareVersion}");
-                    netDate.SubnetMask = getSubnetAddressFromIPNetMask(Prefix);
-                    Log.Writelog($"Camera {deviceInputsInfo.IpAddress}SubnetMask {netDate.SubnetMask}");
+                    netData.SubnetMask = getSubnetAddressFromIPNetMask(Prefix);
+                    Log.Writelog($"Camera {deviceInputsInfo.IpAddress}SubnetMask {netData.SubnetMask}");
                 }
                 else
                 {
                     Log.Writelog("networkData is null ");
                 }
-                netDate.Model = Model;
-                netDate.FirmwareVersion = FirmwareVersion;
-                netDate.SerialNumber = SerialNumber;
-                netDate.HardwareId = HardwareId;
+                netData.Model = Model;
+                netData.FirmwareVersion = FirmwareVersion;
+                netData.SerialNumber = SerialNumber;
+                netData.HardwareId = HardwareId;
 
-                netDate.HostName = hostNameData?.Name;
+                netData.HostName = hostNameData?.Name;
             }
             catch (Exception ex)
             {
                 Log.LogExp(ex, "Manufacturer-> ValidateCredentials() exception ->", true);
             }
-            return netDate;
+            return netData;
         }
 
-        public string getSubnetAddressFromIPNetMask(int netMask)
+        public string getSubnetAddressFromIPNetMask(int prefixLength)
         {
             string subnetMask = String.Empty;
             int netWidth = 0;
             double netVal = 0;
-            netWidth = (32 - netMask);
+            netWidth = (32 - prefixLength);
             try
             {
                 if ((netWidth >= 0) && (netWidth <= 8))
@@ -281,7 +281,7 @@ namespace ViManager
         }
         public int getPrefixLengthFromSubnet(string mask)
         {
-            int prefixLegth = 0;
+            int prefixLength = 0;
             try
             {
                 var ipParts = mask.Split(new char[] { '.' });
@@ -289,7 +289,7 @@ namespace ViManager
                 {
                     for (byte mask1 = byte.Parse(octet); mask1 != 0; mask1 >>= 1)
                     {
-                        prefixLegth += mask1 & 1;
+                        prefixLength += mask1 & 1;
                     }
                 }
             }
@@ -297,7 +297,7 @@ namespace ViManager
             {
                 Log.LogExp(ex, "Manufacturer-> getPrefixLengthFromSubnet() exception ->", true);
             }
-            return prefixLegth;
+            return prefixLength;
         }
         /// <summary>
         /// Sends a single-user list with the current username and the new password, so only that
@@ -369,7 +369,6 @@ namespace ViManager
                         // remaining steps of this method use that new client.
                         Thread.Sleep(1000);
                         deviceUri.Port = Convert.ToInt32(networkSettings.Port);
-                        device = null;
                         device = this.CreateDeviceByWSAuthentication(selectedDevice.Username, selectedDevice.Password, binding, deviceUri);
                         var networkProtocol = device.GetNetworkProtocols();
                         // IsPortChanged is set only when the first protocol entry reports the new
@@ -413,7 +412,7 @@ namespace ViManager
                 if (!DHCPIPAddress)
                 {
                     // A manual address is built only when something changes; otherwise ipv4.Manual
-                    // stays null and the check on line 394 skips the update.
+                    // stays null and the manual-mode check below skips the update.
                     if (selectedDevice.IpMode == IPAddressExtensions.IpModEnum.DHCP.ToString() || networkSettings.IpAddress != selectedDevice.IpAddress
                                     || networkSettings.SubnetMask != selectedDevice.SubnetMask)
                     {
@@ -526,12 +525,10 @@ namespace ViManager
         {
             Log.Writelog(" camera " + deviceUri + " Username " + usernameParam);
             var device = new DeviceClient(binding, new System.ServiceModel.EndpointAddress(deviceUri.ToString()));
-            string username = usernameParam;
-            string password = passwordParam;
-            if (!string.IsNullOrEmpty(password))
+            if (!string.IsNullOrEmpty(passwordParam))
             {
-                device.ClientCredentials.HttpDigest.ClientCredential.UserName = username;
-                device.ClientCredentials.HttpDigest.ClientCredential.Password = password;
+                device.ClientCredentials.HttpDigest.ClientCredential.UserName = usernameParam;
+                device.ClientCredentials.HttpDigest.ClientCredential.Password = passwordParam;
                 device.ClientCredentials.HttpDigest.AllowedImpersonationLevel = System.Security.Principal.TokenImpersonationLevel.Impersonation;
             }
 
@@ -542,12 +539,10 @@ namespace ViManager
         public DeviceClient CreateDeviceByDigestAuthentication(string usernameParam, string passwordParam, System.ServiceModel.Channels.Binding binding, System.UriBuilder deviceUri)
         {
             var device = new DeviceClient(binding, new System.ServiceModel.EndpointAddress(deviceUri.ToString()));
-            string username = usernameParam;
-            string password = passwordParam;
-            if (!string.IsNullOrEmpty(password))
+            if (!string.IsNullOrEmpty(passwordParam))
             {
-                device.ClientCredentials.HttpDigest.ClientCredential.UserName = username;
-                device.ClientCredentials.HttpDigest.ClientCredential.Password = password;
+                device.ClientCredentials.HttpDigest.ClientCredential.UserName = usernameParam;
+                device.ClientCredentials.HttpDigest.ClientCredential.Password = passwordParam;
                 device.ClientCredentials.HttpDigest.AllowedImpersonationLevel = System.Security.Principal.TokenImpersonationLevel.Impersonation;
             }
 
@@ -569,7 +564,6 @@ namespace ViManager
                     DateTime serviceTime = GetDatetime(device.GetSystemDateAndTime());
                     Log.Writelog(" camera " + deviceUri + " Datetime " + serviceTime.ToString("yyyy-MM-ddTHH:mm:ssZ"));
                     device.Close();
-                    device = null;
                     device = new DeviceClient(binding, new System.ServiceModel.EndpointAddress(deviceUri.ToString()));
                     Log.Writelog(" camera " + deviceUri + " Username " + usernameParam);
                     string deviceTime = serviceTime.ToString("yyyy-MM-ddTHH:mm:ssZ");
@@ -659,7 +653,7 @@ namespace ViManager
             try
             {
                 string firmwareVersion = string.Empty;
-                string manufacturer = string.Empty;
+                string model = string.Empty;
                 string hardwareId = string.Empty;
                 string serialNumber = string.Empty;
                 firmwareUpgradeResponse.IpAddress = device.Endpoint.ListenUri.Host;
@@ -670,7 +664,7 @@ namespace ViManager
                 if (string.IsNullOrEmpty(firmwareFile))
                 {
                     Log.Writelog("Manufacturer->UpgradeFirmware()->Getting updated firmware version details...");
-                    device.GetDeviceInformation(out manufacturer, out firmwareVersion, out serialNumber, out hardwareId);
+                    device.GetDeviceInformation(out model, out firmwareVersion, out serialNumber, out hardwareId);
                     firmwareUpgradeResponse.UpgradedFirmwareVersion = firmwareVersion;
                     firmwareUpgradeResponse.IsFirmwareUpgraded = true;
                     Log.Writelog("Manufacturer->UpgradeFirmware()-> Updated firmware version details recieved.");
@@ -717,7 +711,7 @@ namespace ViManager
                 }
                 // Digest helper used to parse challenge fields and build the Authorization header
                 // for the retries.
-                var newreq = new BuildDigestRequest();
+                var digestHelper = new BuildDigestRequest();
                 Log.Writelog(string.Format("Manufacturer->UpgradeFirmware()->Sending request for : {0} method type :{1}",request?.RequestUri,request?.Method));
                 HttpResponseMessage partialResponse = null;
                 try
@@ -737,11 +731,11 @@ namespace ViManager
                     {
                         Log.Writelog("Manufacturer->UpgradeFirmware()-> req Failed Start new request from Unauthorize Exception");
                         string authString = ex.Response.Headers["WWW-Authenticate"];
-                        string realm = newreq.GrabHeaderVar("realm", authString);
+                        string realm = digestHelper.GrabHeaderVar("realm", authString);
                         Log.Writelog("Manufacturer->UpgradeFirmware()-> req Failed Start new request from Unauthorize Exception  realm ");
-                        string nonce = newreq.GrabHeaderVar("nonce", authString);
+                        string nonce = digestHelper.GrabHeaderVar("nonce", authString);
                         Log.Writelog("Manufacturer->UpgradeFirmware()-> req Failed Start new request from Unauthorize Exception  nonce ");
-                        string qop = newreq.GrabHeaderVar("qop", authString);
+                        string qop = digestHelper.GrabHeaderVar("qop", authString);
                         Log.Writelog("Manufacturer->UpgradeFirmware()-> req Failed Start new request from Unauthorize Exception  qop ");
                         // nc is 1 because each retry answers a fresh challenge with a new client
                         // nonce.
@@ -755,8 +749,6 @@ namespace ViManager
                             uri = uploadURI;
                         }
                         Log.Writelog("Manufacturer->UpgradeFirmware()-> req Failed Start new request from Unauthorize Exception  uri " + uri);
-                        request = null;
-                        IsvalidFile = true;
                         // A new request is built because HttpClient will not send the same
                         // HttpRequestMessage twice.
                         request = GetHttpRequest(uploadURI, firmwareFile, out IsvalidFile, firmwareFileByteArray);
@@ -770,11 +762,10 @@ namespace ViManager
                         // The digest is always MD5 on this path, whatever the challenge names.
                         var algorithm = "MD5";
                         var digestString =
-                           newreq.BuildDigestHeader(firmwareUpgradeResponse.Username, firmwareUpgradeResponse.Password, HttpMethod.Post, uri, realm, algorithm, nonce, cnonce, qop, nc);
+                           digestHelper.BuildDigestHeader(firmwareUpgradeResponse.Username, firmwareUpgradeResponse.Password, HttpMethod.Post, uri, realm, algorithm, nonce, cnonce, qop, nc);
                         Log.Writelog("Manufacturer->UpgradeFirmware()-> req Failed Start new request digest value " );
                         request.Headers.Add("Authorization", digestString);
                         Log.Writelog("Manufacturer->UpgradeFirmware()-> req Failed Start new request from Unauthorize Exception  Authorization header added in req");
-                        partialResponse = null;
                         partialResponse = client.SendAsync(request).Result;
                         Log.Writelog("Manufacturer->UpgradeFirmware()-> req Failed Start new request from Unauthorize Exception  Authorization response statuscode " + partialResponse?.StatusCode);
 
@@ -791,8 +782,6 @@ namespace ViManager
                 if (partialResponse?.StatusCode == HttpStatusCode.Unauthorized)
                 {
                     Log.Writelog("Manufacturer->UpgradeFirmware()-> Unauthorize response received new request started");
-                    request = null;
-                    IsvalidFile = true;
                     request = GetHttpRequest(uploadURI, firmwareFile, out IsvalidFile, firmwareFileByteArray);
                     Log.Writelog("Manufacturer->UpgradeFirmware()-> Unauthorize response received new request created");
                     if (!IsvalidFile)
@@ -849,11 +838,10 @@ namespace ViManager
                             var cnonce = CreateClientNonce();
                             var nc = 1;
                             var digestString =
-                               newreq.BuildDigestHeader(firmwareUpgradeResponse.Username, firmwareUpgradeResponse.Password, HttpMethod.Post, uri, realm, algorithm, nonce, cnonce, qop, nc);
+                               digestHelper.BuildDigestHeader(firmwareUpgradeResponse.Username, firmwareUpgradeResponse.Password, HttpMethod.Post, uri, realm, algorithm, nonce, cnonce, qop, nc);
                             request.Headers.Add("Authorization", digestString);
                             Log.Writelog("UpgradeFirmware Digest Auth header value " );
                         }
-                        partialResponse = null;
                         partialResponse = client.SendAsync(request).Result;
                         Log.Writelog("Manufacturer->UpgradeFirmware()-> Unauthorize response received new request response statuscode " + partialResponse?.StatusCode);
                     }
@@ -873,7 +861,6 @@ namespace ViManager
                 Log.Writelog($"Manufacturer->UpgradeFirmware()-> Final downtime is : {downTimeDuration}");
                 string response = partialResponse.Content.ReadAsStringAsync().Result;
                 Log.Writelog("Manufacturer->UpgradeFirmware()->  ReadAsStringAsync() request result  : " + response);
-                var getDigitsFromStr = Common.GetDigits(response);
 
                 // A success status code means the device took the image, whatever its body says; a
                 // failing status with a body without "200" or "OK" is reported as an unsupported
