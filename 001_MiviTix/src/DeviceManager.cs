@@ -71,7 +71,7 @@ namespace MiviTix
                 var firmwareLibPath = AppDomain.CurrentDomain.BaseDirectory + "Firmware_Library_Uploads";
                 if (!Directory.Exists(firmwareLibPath))
                 {
-                    DirectoryInfo di = Directory.CreateDirectory(firmwareLibPath);
+                    Directory.CreateDirectory(firmwareLibPath);
                 }
                 var xmlPath = AppDomain.CurrentDomain.BaseDirectory + "FirmwareLibrary.xml";
                 if (!File.Exists(xmlPath))
@@ -90,7 +90,7 @@ namespace MiviTix
                             if (attribute.Name == "Id")
                             {
                                 //Getting the Manufacturer id from xml                                    
-                                Enum.TryParse(attribute.Value.ToString(), out manufacturerId);
+                                Enum.TryParse(attribute.Value, out manufacturerId);
                             }
                         }
                         foreach (var models in manufacturers.Elements())
@@ -101,10 +101,10 @@ namespace MiviTix
                             {
                                 if (attribute.Name == "Onvif")
                                 {
-                                    deviceFirmware.OnvifFirmwareVer = attribute.Value.ToString();
+                                    deviceFirmware.OnvifFirmwareVer = attribute.Value;
                                     break;
                                 }
-                                firmwareKey = attribute.Value.ToString();
+                                firmwareKey = attribute.Value;
                             }
                             var deviceName = string.Empty;
                             deviceFirmware.DeviceModels = new List<string>();
@@ -113,7 +113,7 @@ namespace MiviTix
                             {
                                 foreach (var attribute in model.Attributes())
                                 {
-                                    deviceName = attribute.Value.ToString();
+                                    deviceName = attribute.Value;
                                     deviceFirmware.DeviceModels.Add(deviceName);
                                 }
                             }
@@ -135,7 +135,7 @@ namespace MiviTix
         /// <returns></returns>
         public async Task<List<Device>> LoadAllDevices()
         {
-            await BtnSearchLocal();
+            await DiscoverLocalDevices();
 
             if (lst != null)
             {
@@ -159,9 +159,9 @@ namespace MiviTix
         /// Function to Discover Devices
         /// </summary>
         /// <returns></returns>
-        async Task BtnSearchLocal()
+        async Task DiscoverLocalDevices()
         {
-            Common.Log.Writelog("BtnSearchLocal begins");
+            Common.Log.Writelog("DiscoverLocalDevices begins");
             DeviceDiscovery deviceDis = new DeviceDiscovery();
             List<MiviTix.Utils.Camera> lstCamera = new List<MiviTix.Utils.Camera>();
 
@@ -175,7 +175,6 @@ namespace MiviTix
                 category.all = true;
                 await Task.Run(() => deviceDis.DiscoverLocalCameras(abort, category));
 
-                var list = deviceDis.NewCameras.ToList();
                 foreach (var camera in deviceDis.NewCameras.Values.ToList())
                 {
                     PhysicalAddress physicAddress = camera.Info.MacAddress;
@@ -197,7 +196,7 @@ namespace MiviTix
 
                     DEVICE_INFO deviceInfo = new DEVICE_INFO(camera.Info.ServerName, camera.Info.ProductName,
                        physicAddress,
-                       IPAddress.Parse(camera.Info.IpAddress1.ToString()),
+                       camera.Info.IpAddress1,
                        IPAddress.None, IPAddress.None, IPAddress.None, IPAddress.None, IPAddress.None, string.Empty,
                        bootTime, camera.Info.Manufacturer, camera.Info.IpAddress, strMacAddress,
                        null, camera.Info.FirmwareVersion, null, null, false, null, null,
@@ -214,7 +213,7 @@ namespace MiviTix
             catch (Exception Excp)
             {
                 Console.WriteLine(Excp);
-                Common.Log.LogExp(Excp, "DeviceManager->BtnSearchLocal()->Exception", true);
+                Common.Log.LogExp(Excp, "DeviceManager->DiscoverLocalDevices()->Exception", true);
             }
         }
 
@@ -449,10 +448,10 @@ namespace MiviTix
                 endIPValue = endIP.GetIpNumber();
             }
 
-            var topviewOnes = lstDevice_Info.Where(v => v.ProductName.IndexOf("next", StringComparison.OrdinalIgnoreCase) >= 0).ToList();
-            if (topviewOnes != null)
+            var nextDevices = lstDevice_Info.Where(v => v.ProductName.IndexOf("next", StringComparison.OrdinalIgnoreCase) >= 0).ToList();
+            if (nextDevices != null)
             {
-                topviewOnes.ForEach(item => { item.ManufactureType = ManufactureType.Next; });
+                nextDevices.ForEach(item => { item.ManufactureType = ManufactureType.Next; });
             }
 
             if (IsNeedToMatchExactIP)
@@ -586,7 +585,6 @@ namespace MiviTix
             try
             {
                 bool isConnected = false;
-                bool isAuthorized = false;
                 string productName = string.Empty;
                 string firmwareVer = string.Empty;
                 string serialNumber = string.Empty;
@@ -629,21 +627,21 @@ namespace MiviTix
                             strSubnetMask = deviceNetworkData.SubnetMask;
                         }
 
-                        DEVICE_INFO lstDevices = lstDevice_Info.FirstOrDefault(item => item.strIpAddress == info.IpAddress);
-                        if (lstDevices == null && deviceNetworkData != null)
+                        DEVICE_INFO deviceInfo = lstDevice_Info.FirstOrDefault(item => item.strIpAddress == info.IpAddress);
+                        if (deviceInfo == null && deviceNetworkData != null)
                         {
                             // add to the list if the device isn't there already.                     
-                            lstDevices = new DEVICE_INFO()
+                            deviceInfo = new DEVICE_INFO()
                             {
                                 IpAddress1 = System.Net.IPAddress.Parse(info.IpAddress),
                                 IpAddress = info.IpAddress.GetIpNumber(),
                                 Port = Port
                             };
-                            lstDevice_Info.Add(lstDevices);
+                            lstDevice_Info.Add(deviceInfo);
                         }
 
                         // update the device properties if the device was found on the list of devices... 
-                        if (lstDevices != null)
+                        if (deviceInfo != null)
                         {
                             if (deviceNetworkData == null)
                             {
@@ -653,40 +651,40 @@ namespace MiviTix
                             {
                                 isConnected = true;
                             }
-                            lstDevices.Model = productName;
-                            // product name can't be null or empty in lstDevices so if it is set it with isconnected setting in previous block.
+                            deviceInfo.Model = productName;
+                            // product name can't be null or empty in deviceInfo so if it is set it with isconnected setting in previous block.
                             if (!string.IsNullOrEmpty(productName))
                             {
-                                lstDevices.ProductName = productName;
+                                deviceInfo.ProductName = productName;
                             }
 
-                            lstDevices.SerialNumber = serialNumber;
-                            lstDevices.HardwareId = hardwareId;
-                            lstDevices.IsAuthorized = isConnected;
-                            lstDevices.DeviceUserName = info.Username;
-                            lstDevices.DevicePassword = info.Password;
+                            deviceInfo.SerialNumber = serialNumber;
+                            deviceInfo.HardwareId = hardwareId;
+                            deviceInfo.IsAuthorized = isConnected;
+                            deviceInfo.DeviceUserName = info.Username;
+                            deviceInfo.DevicePassword = info.Password;
                             if (!string.IsNullOrEmpty(Mac))
                             {
-                                lstDevices.StrMacAddress = Mac;
+                                deviceInfo.StrMacAddress = Mac;
                             }
                             if (!string.IsNullOrEmpty(firmwareVer))
                             {
-                                lstDevices.FirmwareVersion = firmwareVer;
+                                deviceInfo.FirmwareVersion = firmwareVer;
                             }
                             if (!string.IsNullOrEmpty(defaultGateway))
                             {
-                                lstDevices.Gateway1 = IPAddress.Parse(defaultGateway);
+                                deviceInfo.Gateway1 = IPAddress.Parse(defaultGateway);
                             }
-                            lstDevices.IPMode = isDHCP == false ? IpModEnum.Static.ToString() : lstDevices.IPMode = IpModEnum.DHCP.ToString();
-                            lstDevices.IsFirmwareUpgrade = isFirmwareUpgrade;
-                            lstDevices.DeviceNotAuthorized = string.Empty;
+                            deviceInfo.IPMode = isDHCP == false ? IpModEnum.Static.ToString() : IpModEnum.DHCP.ToString();
+                            deviceInfo.IsFirmwareUpgrade = isFirmwareUpgrade;
+                            deviceInfo.DeviceNotAuthorized = string.Empty;
                             if (!string.IsNullOrEmpty(strSubnetMask))
                             {
-                                lstDevices.Subnet1 = IPAddress.Parse(strSubnetMask);
+                                deviceInfo.Subnet1 = IPAddress.Parse(strSubnetMask);
                             }
                             if(deviceNetworkData?.HostName != null)
-                                lstDevices.ServerName = deviceNetworkData.HostName;
-                            CheckFirmwareUpgrades(lstDevices.strIpAddress);
+                                deviceInfo.ServerName = deviceNetworkData.HostName;
+                            CheckFirmwareUpgrades(deviceInfo.strIpAddress);
                         }
 
                         return isConnected;
@@ -722,7 +720,7 @@ namespace MiviTix
                 DeviceInputsInfo info = new DeviceInputsInfo(username, newPassword, ipAddress,
                            port, null, null, manufactureType, "");
                 isDeviceUpdateSuccess = GetSetConcurrentDictCameraManager(info,false)
-                                .ChangeCredentials(username, globalPassword, newPassword, Convert.ToString(ipAddress), port);
+                                .ChangeCredentials(username, globalPassword, newPassword, ipAddress, port);
                 if (isDeviceUpdateSuccess)
                 {
                     lstDevice_Info.Where(w=>w.strIpAddress == ipAddress).ToList().ForEach(w=>{
@@ -774,9 +772,7 @@ namespace MiviTix
         {
             try
             {
-                CameraManager manager = null;
-
-                manager =
+                CameraManager manager =
                 GetSetConcurrentDictCameraManager(selectedDevice, false);
                 Common.Log.Writelog("DeviceManager->CameraManager info IP address : " + manager?._ipAddress +
                     ",port number: " + manager?._port + ",User name: " + manager?._username);
