@@ -27,10 +27,10 @@ namespace MiviTix
         private string globalPassword;
         private List<DEVICE_INFO> selectedDevices;
         /// <summary>
-        /// Despite the name, this holds the addresses that failed or were skipped; it is the
-        /// ItemsSource of the "Failed devices" list, so changes must be made on the UI thread.
+        /// The addresses that failed or were skipped; it is the ItemsSource of the "Failed
+        /// devices" list, so changes must be made on the UI thread.
         /// </summary>
-        private readonly ObservableCollection<string> successDeviceIPs;
+        private readonly ObservableCollection<string> failedDeviceIPs;
         public string Password;
         public string ConfirmedPassword;
         public bool btnChangeApplyClick = false;
@@ -63,8 +63,8 @@ namespace MiviTix
             this.Username = username;
             this.globalPassword = globPassword;
             this.selectedDevices = selectedDevs;
-            successDeviceIPs = new ObservableCollection<string>();
-            listbox.ItemsSource = successDeviceIPs;
+            failedDeviceIPs = new ObservableCollection<string>();
+            listbox.ItemsSource = failedDeviceIPs;
 
             if (!string.IsNullOrEmpty(username))
                 lblUsername.Content = username;
@@ -81,7 +81,7 @@ namespace MiviTix
                 btnApplyCredentials_Click(sender, e);
         }
 
-        private void TextBlock_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
+        private void CloseMark_MouseDown(object sender, MouseButtonEventArgs e)
         {
             this.Close();
             // Set after Close, so anything reading the flag from the Closed event still sees the
@@ -92,7 +92,7 @@ namespace MiviTix
         private async void btnApplyCredentials_Click(object sender, RoutedEventArgs e)
         {
             // Cleared first so the failure list shows only the result of this run.
-            successDeviceIPs.Clear();
+            failedDeviceIPs.Clear();
             lblMsg.Visibility = Visibility.Hidden;
             if (isManualApply)
             {
@@ -180,13 +180,13 @@ namespace MiviTix
                     Spinner.Visibility = Visibility.Visible;
                 });
 
-                // Runs on the UI thread and may add rejected rows to successDeviceIPs directly,
+                // Runs on the UI thread and may add rejected rows to failedDeviceIPs directly,
                 // which is why the emptiness check below also looks at that list.
                 List<DEVICE_INFO> devs = GetValidDevicesFromCsv();
 
                 // The error shows only when the file yields neither usable rows nor rejected
                 // addresses, such as a wrong header or an unreadable file.
-                if (devs.Count == 0 && successDeviceIPs.Count == 0)
+                if (devs.Count == 0 && failedDeviceIPs.Count == 0)
                 {
                     SHowErrorMsg("Please upload valid CSV file");
                 }
@@ -203,7 +203,7 @@ namespace MiviTix
                             else
                                 Dispatcher.Invoke(() =>
                                 {
-                                    successDeviceIPs.Add(selectedDevice.strIpAddress);
+                                    failedDeviceIPs.Add(selectedDevice.strIpAddress);
                                 });
                         });
                     });
@@ -233,7 +233,7 @@ namespace MiviTix
         /// Address,Password" (case-insensitive), otherwise an empty list comes back. Each later row
         /// must hold a parsable address known to the device manager and a password that passes the
         /// same rules as manual entry. Rejected rows with a parsable address go to
-        /// successDeviceIPs. Any read error ends parsing and returns the rows collected so far.
+        /// failedDeviceIPs. Any read error ends parsing and returns the rows collected so far.
         /// </summary>
         public List<DEVICE_INFO> GetValidDevicesFromCsv()
         {
@@ -264,7 +264,7 @@ namespace MiviTix
                         if (values == null || values.Length != 2 || !IPAddress.TryParse(values[0], out ip) || _deviceManager.lstDevice_Info.Count(v => v.strIpAddress == ip.ToString()) == 0)
                         {
                             if (ip != null)
-                                successDeviceIPs.Add(ip.ToString());
+                                failedDeviceIPs.Add(ip.ToString());
                             continue;
                         }
                         var hasuppercase = new Regex(@"^(?=.*?[A-Z])(?=.*?[a-z])(?=.*?[0-9]).{8,32}$");
@@ -273,19 +273,19 @@ namespace MiviTix
                         values[1] = values[1].Trim();
                         if (hasuppercase.IsMatch(values[1]) == false || patternCheck.IsMatch(values[1]) == false)
                         {
-                            successDeviceIPs.Add(ip.ToString());
+                            failedDeviceIPs.Add(ip.ToString());
                             continue;
                         }
 
                         DEVICE_INFO known = _deviceManager.lstDevice_Info.First(v => v.strIpAddress == ip.ToString());
-                        DEVICE_INFO dEVICE_INFO = new DEVICE_INFO();
+                        DEVICE_INFO device = new DEVICE_INFO
                         {
-                            dEVICE_INFO.IpAddress1 = ip;
-                            dEVICE_INFO.DevicePassword = values[1];
-                            dEVICE_INFO.Port = known.Port;
-                            dEVICE_INFO.ManufactureType = known.ManufactureType;
+                            IpAddress1 = ip,
+                            DevicePassword = values[1],
+                            Port = known.Port,
+                            ManufactureType = known.ManufactureType
                         };
-                        deviceList.Add(dEVICE_INFO);
+                        deviceList.Add(device);
                     }
                 }
             }
@@ -323,7 +323,7 @@ namespace MiviTix
         {
             if (selectedDevices != null)
             {
-                successDeviceIPs.Clear();
+                failedDeviceIPs.Clear();
                 await Task.Run(() =>
                 {
                     Parallel.ForEach(selectedDevices, (selectedDevice) =>
@@ -339,7 +339,7 @@ namespace MiviTix
                         else
                             Dispatcher.Invoke(() =>
                             {
-                                successDeviceIPs.Add(selectedDevice.strIpAddress);
+                                failedDeviceIPs.Add(selectedDevice.strIpAddress);
                             });
                     });
                 });
@@ -472,7 +472,7 @@ namespace MiviTix
             dlg.FileName = "InitialPasswordSample"; // Default file name
 
             if (dlg.ShowDialog().GetValueOrDefault())
-                File.WriteAllText(dlg.FileName, csv.ToString()); // Choosen file path output
+                File.WriteAllText(dlg.FileName, csv); // Choosen file path output
         }
 
         private void grdChangeCredManually_MouseEnter(object sender, MouseEventArgs e)

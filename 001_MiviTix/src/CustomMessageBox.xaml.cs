@@ -37,9 +37,9 @@ namespace MiviTix
             }
         }
 
-        private void CustomMessage_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
+        private void CloseMark_MouseDown(object sender, MouseButtonEventArgs e)
         {
-            // The close mark is wired to MouseDown, so it closes on press and counts as Cancel.
+            // The close mark closes on press and counts as Cancel.
             this.isOkClicked = false;
             this.Close();
         }

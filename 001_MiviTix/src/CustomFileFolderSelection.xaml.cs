@@ -34,7 +34,7 @@ namespace MiviTix
             btnOk.IsEnabled = false;
         }
 
-        private void CustomMessage_MouseLeftButtonUp(object sender, System.Windows.Input.MouseButtonEventArgs e)
+        private void CloseMark_MouseDown(object sender, System.Windows.Input.MouseButtonEventArgs e)
         {
             this.DialogResult = false;
             this.Close();
@@ -144,7 +144,7 @@ namespace MiviTix
             }
         }
 
-        private void customessagebox_MouseDown(object sender, MouseButtonEventArgs e)
+        private void customFileFolderSelection_MouseDown(object sender, MouseButtonEventArgs e)
         {
             if (e.ChangedButton == MouseButton.Left)
             {
