@@ -7,7 +7,7 @@ namespace MiviTix.Utils
     public class Camera
     {
         /// <summary>
-        /// Identity and equality both come from this struct.
+        /// Identity and equality both come from this row.
         /// </summary>
         public DEVICE_INFO Info;
 
@@ -71,7 +71,7 @@ namespace MiviTix.Utils
         }
         
         /// <summary>
-        /// Equality compares the whole DEVICE_INFO value, not just the MAC address.
+        /// Equality compares the DEVICE_INFO instance (DEVICE_INFO keeps reference equality), not the MAC address.
         /// </summary>
         public override bool Equals(object obj)
         {
