@@ -180,18 +180,6 @@ namespace MiviTix
                     PhysicalAddress physicAddress = camera.Info.MacAddress;
                     string strMacAddress = Util.GetMACString(physicAddress);
 
-                    string ip1 = camera.Info.IpAddress1 + "_Camera";
-                    string ip2 = camera.Info.IpAddress2.ToString();
-
-                    if (ip2.Contains("127.0.0.1"))
-                        ip2 = "";
-
-                    if (ip1.StartsWith("169.254.") && ip2.Length == 0)
-                    {
-                        ip2 = ip1;
-                        ip1 = "";
-                    }
-
                     string bootTime = Util.ChangeTimeFromSec(Convert.ToDouble(camera.Info.BootTime));
 
                     DEVICE_INFO deviceInfo = new DEVICE_INFO(camera.Info.ServerName, camera.Info.ProductName,
